@@ -1,0 +1,7 @@
+namespace ICSharpCode.SharpZipLib.Core
+{
+    /// <summary>
+    /// Directory processing progress delegate.
+    /// </summary>
+    public delegate void ProgressHandler(object sender, ProgressEventArgs e);
+}
