@@ -23,6 +23,7 @@ namespace Installer.Control
             var productIdentifier = String.Empty;
             var urlToOpen = String.Empty;
             var showEndUserLicenseAgreement = false;
+            var silent = false;
             var language = Language.English;
             var x64 = false;
             var productName = "Add-on";
@@ -83,9 +84,17 @@ namespace Installer.Control
                 {
                     showEndUserLicenseAgreement = true;
                 }
+                else if (parameterUpper == "SILENT")
+                {
+                    silent = true;
+                }
+                else if (parameterUpper == "UPGRADE")
+                {
+                    installerAction = InstallerAction.Upgrade;
+                }
             }
 
-            // No parameter sets Upgrade here, so in practice this runs only for Install.
+            // Install and Upgrade both install, so both read the positional entries.
             if (installerAction == InstallerAction.Install || installerAction == InstallerAction.Upgrade)
             {
                 // The last two entries are positional rather than keyed: second-to-last is the
@@ -106,7 +115,7 @@ namespace Installer.Control
             if (String.IsNullOrEmpty(productIdentifier))
                 throw new ApplicationException("Installers CommandLine arguments are incomplete (No add-on identifier was provided)");
 
-            return new CommandLineParameters(installerAction, productIdentifier, productName, language, urlToOpen, showEndUserLicenseAgreement, installDllPath, DefaultInstallPath, installDllFile, x64, type);
+            return new CommandLineParameters(installerAction, productIdentifier, productName, language, urlToOpen, showEndUserLicenseAgreement, installDllPath, DefaultInstallPath, installDllFile, x64, type, silent);
         }
     }
 }

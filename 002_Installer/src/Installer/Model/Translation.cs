@@ -132,7 +132,7 @@ namespace Installer.Model
     {
         private readonly Language _language;
 
-        public CommandLineParameters(InstallerAction installerAction, string productIdentifier, string productName, Language language, string urlToOpenAfterInstallation, bool showEndUserLicenseAgreement, string installDllPath, string defaultInstallPath, string installDllFile, bool x64, ConfigFileGeneratorType configType)
+        public CommandLineParameters(InstallerAction installerAction, string productIdentifier, string productName, Language language, string urlToOpenAfterInstallation, bool showEndUserLicenseAgreement, string installDllPath, string defaultInstallPath, string installDllFile, bool x64, ConfigFileGeneratorType configType, bool silent)
         {
             InstallerAction = installerAction;
 
@@ -146,6 +146,7 @@ namespace Installer.Model
             _language = language;
             X64 = x64;
             ConfigType = configType;
+            Silent = silent;
         }
 
         public Boolean X64 { get; private set; }
@@ -174,6 +175,7 @@ namespace Installer.Model
         public String UrlToOpen { get; private set; }
         public Boolean ShowEndUserLicenseAgreement { get; private set; }
         public ConfigFileGeneratorType ConfigType { get; private set; }
+        public Boolean Silent { get; private set; }
 
         /// <summary>
         /// Returns a new Translation on each call; callers that need it repeatedly should keep the
