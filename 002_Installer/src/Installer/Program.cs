@@ -20,8 +20,6 @@ namespace Installer
             {
                 var commandLineParameters = CommandLineParameterController.GetCommandLineParameters();
                 var translation = commandLineParameters.GetTranslation();
-                var installPath = commandLineParameters.DefaultInstallPath;
-                InstallParamsController.OverrideInstallPathFromInstallParams(ref installPath);
 
                 if (commandLineParameters.InstallerAction == InstallerAction.Upgrade)
                 {
@@ -37,14 +35,20 @@ namespace Installer
                     if (commandLineParameters.Silent) new InstallControllerSilent(translation, commandLineParameters).Uninstall();
                     else new InstallControllerGui(translation, commandLineParameters).Uninstall();
                 }
-                else if (commandLineParameters.Silent)
-                {
-                    new InstallControllerSilent(translation, commandLineParameters).Install(installPath);
-                }
                 else
                 {
-                    Application.EnableVisualStyles();
-                    Application.Run(new InstallerForm(translation, commandLineParameters, installPath));
+                    var installPath = commandLineParameters.DefaultInstallPath;
+                    InstallParamsController.OverrideInstallPathFromInstallParams(ref installPath);
+
+                    if (commandLineParameters.Silent)
+                    {
+                        new InstallControllerSilent(translation, commandLineParameters).Install(installPath);
+                    }
+                    else
+                    {
+                        Application.EnableVisualStyles();
+                        Application.Run(new InstallerForm(translation, commandLineParameters, installPath));
+                    }
                 }
             }
             catch (Exception ex)
