@@ -32,17 +32,25 @@ namespace Tests
         }
 
         [Fact]
-        public void WindowInstallWithoutAcceptingInstallsNothing()
+        public void WindowInstallAsksForTheAgreementAndKeepsTheRegistryAfterTheMessage()
         {
             using (var installer = _run.Start("ID=RefusedAddon|NAME=Refused|EULA|" + _run.AddonFolder + "|" + _run.DllFile))
             {
-                Programs.Press(Programs.Window("Refused"), "alt+i");
+                var window = Programs.Window("Refused");
+                Programs.Press(window, "alt+i");
                 Programs.WaitFor(() => Programs.Windows("Refused").Length == 2, "the message");
-                installer.Kill();
+                Assert.False(Directory.Exists(_run.AddonFolder));
+                Programs.Press(Programs.Windows("Refused").Single(message => message != window), "Return");
+                // Without a window manager the window takes no keys after the message, but clicks: accept, then Install.
+                Programs.Click(window, 40, 324);
+                Programs.Click(window, 352, 429);
+                Assert.True(installer.WaitForExit(60000));
             }
 
-            Assert.False(Directory.Exists(_run.AddonFolder));
-            Assert.Empty(_run.ApiCalls);
+            InstallerRun.AssertInstalled(_run.AddonFolder, "RefusedAddon");
+            Assert.Equal(_run.AddonFolder, _run.RegistryValue("RefusedAddon", "InstallPath"));
+            Assert.Equal(_run.DllFile, _run.RegistryValue("RefusedAddon", "AddonInstallDllPath"));
+            Assert.Equal("EndInstallEx(\"\", true)", _run.ApiCalls.Last());
         }
 
         [Fact]

@@ -81,6 +81,15 @@ namespace Tests
             Run("xdotool", "key --window " + window + " " + keys);
             Thread.Sleep(300);
         }
+
+        /// <summary>
+        /// Clicks at x, y inside the window.
+        /// </summary>
+        internal static void Click(string window, int x, int y)
+        {
+            Run("xdotool", "mousemove --window " + window + " " + x + " " + y + " click 1");
+            Thread.Sleep(300);
+        }
     }
 
     /// <summary>

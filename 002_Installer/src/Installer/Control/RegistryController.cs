@@ -22,12 +22,14 @@ namespace Installer.Control
 
         public void SetRegistryPath(string installPath)
         {
-            AddonRegistryKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier).SetValue("InstallPath", installPath);
+            using (var key = AddonRegistryKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+                key.SetValue("InstallPath", installPath);
         }
 
         public void SetRegistryAddonInstallDllPath(string addonInstallDllPath)
         {
-            AddonRegistryKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier).SetValue("AddonInstallDllPath", addonInstallDllPath);
+            using (var key = AddonRegistryKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+                key.SetValue("AddonInstallDllPath", addonInstallDllPath);
         }
   
         private RegistryKey AddonRegistryKey
