@@ -110,7 +110,7 @@ namespace Tests
             InstallerRun.AssertInstalled(_run.AddonFolder, "UpgradedAddon");
             Assert.False(Directory.Exists(defaultFolder));
 
-            File.WriteAllText(installPathTxt, overrideFolder);
+            File.WriteAllText(installPathTxt, overrideFolder + Environment.NewLine);
             try
             {
                 _run.Run(upgrade);

@@ -121,6 +121,7 @@ namespace BeasClientAgent
                     Setup.Start();
 
                     Setup.WaitForExit();
+                    Setup.Dispose();
 
                     EventLog.WriteEntry("beas Client Agent", "Update Process finished", EventLogEntryType.SuccessAudit);
                 }
@@ -142,6 +143,7 @@ namespace BeasClientAgent
                 EventLog.WriteEntry("beas Client Agent", "Start execute batch file (" + command + "). File:" + InstallerFile, EventLogEntryType.Information);
                 var process = Process.Start(InstallerFile);
                 process.WaitForExit();
+                process.Dispose();
                 EventLog.WriteEntry("beas Client Agent", "End execute batch file (" + command + "). File:" + InstallerFile, EventLogEntryType.Information);
             }
             catch (Exception e)

@@ -32,12 +32,11 @@ namespace Installer.Control
 
         private void ExtractZipFile(Assembly assembly, string embeddedFile, string installFolder)
         {
-            var sourceStream = assembly.GetManifestResourceStream(embeddedFile);
-
             const String zipFileName = @"AddonFilesPackage.zip";
             var tempFullPath = installFolder + "\\" + zipFileName;
 
             if (File.Exists(tempFullPath)) File.Delete(tempFullPath);
+            using (var sourceStream = assembly.GetManifestResourceStream(embeddedFile))
             using (var targetFileStream = File.Create(tempFullPath))
             {
                 // The whole resource is read into memory in one Read call. The length is cast to
@@ -62,18 +61,17 @@ namespace Installer.Control
         /// </summary>
         private static void MoveFile(string embeddedFile, string targetPath, string sourcePath, Assembly assembly)
         {
-            var sourceStream = assembly.GetManifestResourceStream(embeddedFile);
-
             if (File.Exists(sourcePath))
                 File.Delete(sourcePath);
 
-            var targetFileStream = File.Create(sourcePath);
-
-
-            var srcBytes = new byte[sourceStream.Length];
-            sourceStream.Read(srcBytes, 0, (int)sourceStream.Length);
-            targetFileStream.Write(srcBytes, 0, (int)sourceStream.Length);
-            targetFileStream.Close();
+            using (var sourceStream = assembly.GetManifestResourceStream(embeddedFile))
+            using (var targetFileStream = File.Create(sourcePath))
+            {
+                var srcBytes = new byte[sourceStream.Length];
+                sourceStream.Read(srcBytes, 0, (int)sourceStream.Length);
+                targetFileStream.Write(srcBytes, 0, (int)sourceStream.Length);
+                targetFileStream.Close();
+            }
 
 
             if (File.Exists(targetPath))

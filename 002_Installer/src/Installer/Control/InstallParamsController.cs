@@ -10,7 +10,7 @@ namespace Installer.Control
 
         /// <summary>
         /// A non-empty InstallPath.txt beside the installer executable replaces the given path; its
-        /// text is used verbatim, trailing newline included.
+        /// text is used without surrounding white space, such as a trailing newline.
         /// </summary>
         public static void OverrideInstallPathFromInstallParams(ref string installPath)
         {
@@ -19,7 +19,7 @@ namespace Installer.Control
             if (!File.Exists(overridePath))
                 return;
 
-            var newPath = File.ReadAllText(overridePath);
+            var newPath = File.ReadAllText(overridePath).Trim();
             
             if (!String.IsNullOrEmpty(newPath))
                 installPath = newPath;

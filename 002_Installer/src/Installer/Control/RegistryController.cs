@@ -15,34 +15,49 @@ namespace Installer.Control
         {
            // CreateSubKey opens the key or creates it, so reading also creates an empty product
            // key when none exists. A missing value gives an empty string.
-           var value = AddonRegistryKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier).GetValue("InstallPath");
-           if (value == null) return string.Empty;
-            return value.ToString();
+           using (var addOnKey = AddonRegistryKey)
+           using (var key = addOnKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+           {
+               var value = key.GetValue("InstallPath");
+               if (value == null) return string.Empty;
+               return value.ToString();
+           }
         }
 
         public void SetRegistryPath(string installPath)
         {
-            using (var key = AddonRegistryKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+            using (var addOnKey = AddonRegistryKey)
+            using (var key = addOnKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
                 key.SetValue("InstallPath", installPath);
         }
 
         public void SetRegistryAddonInstallDllPath(string addonInstallDllPath)
         {
-            using (var key = AddonRegistryKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+            using (var addOnKey = AddonRegistryKey)
+            using (var key = addOnKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
                 key.SetValue("AddonInstallDllPath", addonInstallDllPath);
         }
   
         private RegistryKey AddonRegistryKey
         {
             // Under HKLM, so writing needs administrator rights.
-            get { return Registry.LocalMachine.CreateSubKey("SOFTWARE").CreateSubKey("SAP").CreateSubKey("AddOn"); }
+            get
+            {
+                using (var softwareKey = Registry.LocalMachine.CreateSubKey("SOFTWARE"))
+                using (var sapKey = softwareKey.CreateSubKey("SAP"))
+                    return sapKey.CreateSubKey("AddOn");
+            }
         }
 
         public string GetRegistryAddonInstallPath()
         {
-            var value = AddonRegistryKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier).GetValue("AddonInstallDllPath");
-            if (value == null) return string.Empty;
-            return value.ToString();
+            using (var addOnKey = AddonRegistryKey)
+            using (var key = addOnKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+            {
+                var value = key.GetValue("AddonInstallDllPath");
+                if (value == null) return string.Empty;
+                return value.ToString();
+            }
         }
     }
 }
