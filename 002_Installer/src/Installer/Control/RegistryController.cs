@@ -15,8 +15,7 @@ namespace Installer.Control
         {
            // CreateSubKey opens the key or creates it, so reading also creates an empty product
            // key when none exists. A missing value gives an empty string.
-           using (var addOnKey = AddonRegistryKey)
-           using (var key = addOnKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+           using (var key = ProductRegistryKey)
            {
                var value = key.GetValue("InstallPath");
                if (value == null) return string.Empty;
@@ -26,15 +25,13 @@ namespace Installer.Control
 
         public void SetRegistryPath(string installPath)
         {
-            using (var addOnKey = AddonRegistryKey)
-            using (var key = addOnKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+            using (var key = ProductRegistryKey)
                 key.SetValue("InstallPath", installPath);
         }
 
         public void SetRegistryAddonInstallDllPath(string addonInstallDllPath)
         {
-            using (var addOnKey = AddonRegistryKey)
-            using (var key = addOnKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+            using (var key = ProductRegistryKey)
                 key.SetValue("AddonInstallDllPath", addonInstallDllPath);
         }
   
@@ -49,10 +46,18 @@ namespace Installer.Control
             }
         }
 
+        private RegistryKey ProductRegistryKey
+        {
+            get
+            {
+                using (var addOnKey = AddonRegistryKey)
+                    return addOnKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier);
+            }
+        }
+
         public string GetRegistryAddonInstallPath()
         {
-            using (var addOnKey = AddonRegistryKey)
-            using (var key = addOnKey.CreateSubKey(_commandLineParameters.RegistryProductIdentifier))
+            using (var key = ProductRegistryKey)
             {
                 var value = key.GetValue("AddonInstallDllPath");
                 if (value == null) return string.Empty;
