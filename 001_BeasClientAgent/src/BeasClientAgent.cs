@@ -109,13 +109,12 @@ namespace BeasClientAgent
                 }
                 if (!IsProcessOpen("beas"))
                 {
-                    String param = "/SILENT";
                     ProcessStartInfo PInfo = new ProcessStartInfo();
                     Process Setup = new Process();
 
                     PInfo.UseShellExecute = false;
                     PInfo.FileName = InstallerFile;
-                    PInfo.Arguments = param;
+                    PInfo.Arguments = "/SILENT";
                     PInfo.WindowStyle = ProcessWindowStyle.Normal;
                     Setup.StartInfo = PInfo;
                     Setup.Start();
@@ -139,12 +138,12 @@ namespace BeasClientAgent
         {
             try
             {
-                String InstallerFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\beas\\Temp\\beas_" + command + ".bat";
-                EventLog.WriteEntry("beas Client Agent", "Start execute batch file (" + command + "). File:" + InstallerFile, EventLogEntryType.Information);
-                var process = Process.Start(InstallerFile);
+                String BatchFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\beas\\Temp\\beas_" + command + ".bat";
+                EventLog.WriteEntry("beas Client Agent", "Start execute batch file (" + command + "). File:" + BatchFile, EventLogEntryType.Information);
+                var process = Process.Start(BatchFile);
                 process.WaitForExit();
                 process.Dispose();
-                EventLog.WriteEntry("beas Client Agent", "End execute batch file (" + command + "). File:" + InstallerFile, EventLogEntryType.Information);
+                EventLog.WriteEntry("beas Client Agent", "End execute batch file (" + command + "). File:" + BatchFile, EventLogEntryType.Information);
             }
             catch (Exception e)
             {
@@ -171,9 +170,6 @@ namespace BeasClientAgent
     [RunInstaller(true)]
     public class BeasServiceInstaller : Installer
     {
-        private ServiceProcessInstaller m_ServiceProcessInstaller = new ServiceProcessInstaller();
-        private ServiceInstaller m_ServiceInstaller = new ServiceInstaller();
-
         public BeasServiceInstaller()
         {
             ServiceProcessInstaller ServiceProcessInstaller = new ServiceProcessInstaller();
