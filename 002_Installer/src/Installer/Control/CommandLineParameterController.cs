@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using Installer.Model;
 
 namespace Installer.Control
@@ -29,7 +28,7 @@ namespace Installer.Control
             var productName = "Add-on";
             string installDllPath = null;
             string installDllFile = null;
-            string DefaultInstallPath = null;
+            string defaultInstallPath = null;
             ConfigFileGeneratorType type = ConfigFileGeneratorType.DotNet4Support;
 
             for (var i = 0; i < parameters.Length; i++)
@@ -100,14 +99,14 @@ namespace Installer.Control
                 // The last two entries are positional rather than keyed: second-to-last is the
                 // default install path, last is the install DLL file. Fewer than two entries
                 // throws an IndexOutOfRangeException.
-                int positionOfInstallRegistryKeyParameter = parameters.Length - 2;
-                int positionOfInstallFolderParameter = parameters.Length - 1;
+                int positionOfDefaultInstallPathParameter = parameters.Length - 2;
+                int positionOfInstallDllFileParameter = parameters.Length - 1;
 
-                DefaultInstallPath = parameters[positionOfInstallRegistryKeyParameter];
+                defaultInstallPath = parameters[positionOfDefaultInstallPathParameter];
                 // Drops the last 19 characters of the DLL file path to get its folder; a shorter
                 // value makes Substring throw.
-                installDllPath = (parameters[positionOfInstallFolderParameter]).Substring(0, (parameters[positionOfInstallFolderParameter]).Length - 19);
-                installDllFile = (parameters[positionOfInstallFolderParameter]).Substring(0, (parameters[positionOfInstallFolderParameter]).Length);
+                installDllPath = parameters[positionOfInstallDllFileParameter].Substring(0, parameters[positionOfInstallDllFileParameter].Length - 19);
+                installDllFile = parameters[positionOfInstallDllFileParameter];
             }
 
             // The identifier is required because it names the process to kill, the config file and
@@ -115,7 +114,7 @@ namespace Installer.Control
             if (String.IsNullOrEmpty(productIdentifier))
                 throw new ApplicationException("Installers CommandLine arguments are incomplete (No add-on identifier was provided)");
 
-            return new CommandLineParameters(installerAction, productIdentifier, productName, language, urlToOpen, showEndUserLicenseAgreement, installDllPath, DefaultInstallPath, installDllFile, x64, type, silent);
+            return new CommandLineParameters(installerAction, productIdentifier, productName, language, urlToOpen, showEndUserLicenseAgreement, installDllPath, defaultInstallPath, installDllFile, x64, type, silent);
         }
     }
 }
