@@ -15,6 +15,6 @@ namespace Installer.Control
         internal static extern int EndUninstall(string info, bool unInstallSucess);
 
         [DllImport("AddOnInstallAPI.dll")]
-        internal static extern int SetAddOnFolder(string srrPath);
+        internal static extern int SetAddOnFolder(string path);
     }
 }

@@ -44,7 +44,6 @@ namespace Installer.Control
                 var srcBytes = new byte[sourceStream.Length];
                 sourceStream.Read(srcBytes, 0, (int)sourceStream.Length);
                 targetFileStream.Write(srcBytes, 0, (int)sourceStream.Length);
-                targetFileStream.Close();
             }
 
             // Perform the unzip operation.
@@ -70,7 +69,6 @@ namespace Installer.Control
                 var srcBytes = new byte[sourceStream.Length];
                 sourceStream.Read(srcBytes, 0, (int)sourceStream.Length);
                 targetFileStream.Write(srcBytes, 0, (int)sourceStream.Length);
-                targetFileStream.Close();
             }
 
 

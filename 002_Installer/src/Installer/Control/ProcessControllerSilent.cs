@@ -1,5 +1,4 @@
 using System;
-using Installer.Control;
 using Installer.Model;
 using System.Diagnostics;
 

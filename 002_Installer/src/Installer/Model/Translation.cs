@@ -151,7 +151,7 @@ namespace Installer.Model
 
         public Boolean X64 { get; private set; }
         /// <summary>
-        /// Never assigned in the shown code, so this stays null.
+        /// Never assigned, so this stays null.
         /// </summary>
         public String VersionString { get; private set; }
         public String DefaultInstallPath { get; private set; }
